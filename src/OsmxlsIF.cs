@@ -1,0 +1,214 @@
+using System;
+using System.Windows.Forms;
+using System.IO;
+using Microsoft.Office.Interop.Excel;
+
+namespace VelmeDor
+{
+	/// <summary>
+	/// Each call starts its own hidden Excel instance and quits it on both the success and the
+	/// error path.
+	/// </summary>
+	public class OsmxlsIF
+	{
+		// retcode, 1 success, 3 file not found, -1 save failed
+		public static int convertXLStoText(string sourceFile, string destinationFile)
+		{
+			// the file is converted to .txt by making a copy in the destination directory
+			// and converting the temp file than to .txt file format.
+			string fileDirectoryPath = Path.GetDirectoryName(destinationFile);
+			string fileName = Path.GetFileName(sourceFile);
+			string fileSourcePath = Path.GetDirectoryName(sourceFile);
+			// The temp copy sits in the destination directory, not the source one, so only the
+			// destination folder needs write access; the name is "Osmtemp" plus the source file
+			// name, e.g. "Osmtemp book.xls".
+			string fileSourceTempPath = fileDirectoryPath + @"\Osmtemp" + fileName;
+
+			// Any old tab-delimited output is removed first, so a leftover file from a previous
+			// run is never mistaken for new output.
+			SoltazoFileRW.SoltazoFileDelete(destinationFile, true);
+
+			Microsoft.Office.Interop.Excel.Application excelApp;
+			Workbook workBook;
+			Workbook sourceBook;
+				
+			if (File.Exists(sourceFile))
+			{	
+				// appending prefix Osmtemp to sourceFile to have uniqueness
+				SoltazoFileRW.SoltazoFileDelete(fileSourceTempPath, false);
+				SoltazoFileRW.SoltazoFileCopy(sourceFile, fileSourceTempPath, true);
+			}
+			else
+			{
+				return 3;
+			}
+
+			// The copy happens before this check, so the destination folder must already exist for
+			// the copy to land there.
+			if (!Directory.Exists(fileDirectoryPath))
+			{
+				// create what doesn't exist
+				Directory.CreateDirectory(fileDirectoryPath);
+			}
+
+			excelApp = new Microsoft.Office.Interop.Excel.ApplicationClass();
+			excelApp.Visible = false;
+			// An empty workbook is added before the real one is opened, so Excel has a book loaded
+			// besides the one being saved.
+			sourceBook = excelApp.Workbooks.Add(XlWBATemplate.xlWBATWorksheet);
+			workBook = excelApp.Workbooks.Open(fileSourceTempPath, 0, false, 5, "", "", false, XlPlatform.xlWindows, "", true, false, 0, true, false, false);
+
+			try
+			{
+				excelApp.AlertBeforeOverwriting = false;
+				// 20 - reprents tab delimited
+				workBook.SaveAs(destinationFile, XlFileFormat.xlTextWindows, Type.Missing, Type.Missing, false, false, XlSaveAsAccessMode.xlExclusive, XlSaveConflictResolution.xlLocalSessionChanges, false, Type.Missing, Type.Missing, Type.Missing);
+				workBook.Close(false, fileSourceTempPath, Type.Missing);
+				excelApp.Quit();
+
+			}
+			catch (System.Exception ex)
+			{
+				SoltazoFileRW.SoltazoMessageBox("IdeaList", "I0078 - XTT: file " + destinationFile + " is locked", 1);
+				SoltazoFileRW.SoltazoWriteToStream(Constants.IdeaListLogFile, "SoltazoXLSIF 76: " + ex.Message, true);
+				workBook.Close(true, fileSourceTempPath, Type.Missing);
+				excelApp.Quit();
+				return -1;
+			}
+		
+			// The temp copy is deleted only on success; the catch path returns before here, so the
+			// copy stays until the next run deletes it before copying again.
+			SoltazoFileRW.SoltazoFileDelete(fileSourceTempPath, false);
+			return 1;
+		}
+
+		// retcode, 1 success, 2 dest file present, 3 file not found
+		public static int convertTexttoXLS(string sourceFile, string destinationFile)
+		{
+			int retcode;
+			
+			if (!File.Exists(sourceFile))
+			{
+				return 3;
+			}
+			
+			retcode = SoltazoFileRW.SoltazoFileDelete(destinationFile, true);
+
+			// A delete result of 2 or -1 means the old destination could not be removed, and the
+			// conversion stops before Excel is started.
+			if (retcode == 2 || retcode == -1)
+			{
+				return 2;
+			}
+
+			Microsoft.Office.Interop.Excel.Application excelApp;
+			Workbook workBook;
+			Workbook sourceBook;
+			DialogResult dr;
+			
+			excelApp = new Microsoft.Office.Interop.Excel.ApplicationClass();
+			excelApp.Visible = false;
+			
+			sourceBook = excelApp.Workbooks.Add(XlWBATemplate.xlWBATWorksheet);
+			// The text file is opened read-only, so the source itself is never changed by the
+			// save.
+			workBook = excelApp.Workbooks.Open(sourceFile, 0, true, 1, "", "", true, XlPlatform.xlWindows, "", true, false, 0, false, false, false);
+			excelApp.AlertBeforeOverwriting = false;
+
+			try
+			{
+				workBook.SaveAs(destinationFile, XlFileFormat.xlWorkbookNormal, Type.Missing, Type.Missing, false, false, XlSaveAsAccessMode.xlExclusive,
+				Type.Missing, Type.Missing, Type.Missing, Type.Missing, Type.Missing);
+				workBook.Close(false, sourceFile, Type.Missing);
+				excelApp.Quit();
+			}
+			catch (Exception ex)
+			{
+				workBook.Close(false, sourceFile, Type.Missing);
+				excelApp.Quit();
+				SoltazoFileRW.SoltazoWriteToStream(Constants.IdeaListLogFile, "SoltazoXLSIF 128: " + ex.Message, true);
+				dr = SoltazoFileRW.SoltazoMessageBox("IdeaList", "I00130 - CTX : The file " + destinationFile + 
+					" is in use and locked by another application. \r\nPlease close the file and click Retry.", 
+					2);
+								
+				// A reply other than Retry or Cancel falls through and returns 1 even though
+				// nothing was saved.
+				if (dr == DialogResult.Retry) 
+				{
+					// A retry calls this method again, and its return code is dropped, so after
+					// any retry this call returns 1 whatever the second attempt gave.
+					convertTexttoXLS(sourceFile, destinationFile);
+				}
+				else if (dr == DialogResult.Cancel) 
+				{
+					return 2;
+				}
+			}
+	
+			return 1;
+		}
+				
+		/// <summary>
+		/// Return codes are the same as for the text conversion: 1 success, 3 file not found, -1
+		/// save failed.
+		/// </summary>
+		public static int convertXLStoCSV(string sourceFile, string destinationFile)
+		{
+			string fileDirectoryPath = Path.GetDirectoryName(destinationFile);
+			string fileName = Path.GetFileName(sourceFile);
+			string fileSourcePath = Path.GetDirectoryName(sourceFile);
+			string fileSourceTempPath = fileDirectoryPath + @"\Osmtemp" + fileName;
+
+			SoltazoFileRW.SoltazoFileDelete(destinationFile, true);
+
+			Microsoft.Office.Interop.Excel.Application excelApp;
+			Workbook workBook;
+			Workbook sourceBook;
+				
+			if (File.Exists(sourceFile))
+			{	
+				// appending prefix Osmtemp to sourceFile to have uniqueness
+				SoltazoFileRW.SoltazoFileDelete(fileSourceTempPath, false);
+				SoltazoFileRW.SoltazoFileCopy(sourceFile, fileSourceTempPath, true);
+			}
+			else
+			{
+				return 3;
+			}
+			
+			if (!Directory.Exists(fileDirectoryPath))
+			{
+				// create what doesn't exist
+				Directory.CreateDirectory(fileDirectoryPath);
+			}
+
+			excelApp = new Microsoft.Office.Interop.Excel.ApplicationClass();
+			excelApp.Visible = false;
+			sourceBook = excelApp.Workbooks.Add(XlWBATemplate.xlWBATWorksheet);
+			workBook = excelApp.Workbooks.Open(fileSourceTempPath, 0, false, 5, "", "", false, XlPlatform.xlWindows, "", true, false, 0, true, false, false);
+
+			try
+			{
+				excelApp.AlertBeforeOverwriting = false;
+				workBook.SaveAs(destinationFile, XlFileFormat.xlCSVWindows, Type.Missing, Type.Missing, false, false, XlSaveAsAccessMode.xlExclusive, 
+					XlSaveConflictResolution.xlLocalSessionChanges, false, Type.Missing, Type.Missing, Type.Missing);
+				workBook.Close(false, fileSourceTempPath, Type.Missing);
+				excelApp.Quit();
+
+			}
+			catch (System.Exception ex)
+			{
+				SoltazoFileRW.SoltazoMessageBox("IdeaList", "I0078 - XTT: file " + destinationFile + " is locked", 1);
+				SoltazoFileRW.SoltazoWriteToStream(Constants.IdeaListLogFile, "SoltazoXLSIF 76: " + ex.Message, true);
+				workBook.Close(true, fileSourceTempPath, Type.Missing);
+				excelApp.Quit();
+				return -1;
+			}
+		
+			SoltazoFileRW.SoltazoFileDelete(fileSourceTempPath, false);
+			return 1;
+		}
+	}
+
+
+}
