@@ -77,6 +77,9 @@ namespace VelmeDor
             // Order matters: literal "|" and "^" are moved out of the way first, because both
             // characters are reused below as markers for escaped quotes.
             str = str.Replace("|", "@@##$$%%");             // Replacing | with a special characters
+            // A literal "~" is hidden because "~" becomes the field separator in the returned
+            // string. Its marker holds a "^", so it is hidden before "^" is moved out of the way.
+            str = str.Replace("~", "%^&*");
             str = str.Replace("^", "##$$%%@@");
             // Four quotes must be replaced before two. Otherwise each pair would turn into "|" and
             // the "^" marker for an escaped pair would never appear.
@@ -84,9 +87,6 @@ namespace VelmeDor
 
             // After this, a doubled quote is "|". A lone '"' can then only be a field delimiter.
             str = str.Replace("\"\"", "|");
-            // A literal "~" is hidden because "~" becomes the field separator in the returned
-            // string.
-            str = str.Replace("~", "%^&*");
 
             try
             {
@@ -123,9 +123,9 @@ namespace VelmeDor
                             // the first line, so the markers mean the same thing across the joined
                             // record.
                             string newStr = ftt.ReadLine();
-                            newStr = newStr.Replace("^", "##$$%%@@");
-                            newStr = newStr.Replace("~", "%^&*");
                             newStr = newStr.Replace("|", "@@##$$%%");             // Replacing | with a special characters
+                            newStr = newStr.Replace("~", "%^&*");
+                            newStr = newStr.Replace("^", "##$$%%@@");
                             newStr = newStr.Replace("\"\"\"\"", "^");             // 4 " in my string to show full details
                             newStr = newStr.Replace("\"\"", "|");
                             // Lines are joined with "\n" to keep the embedded line break, except
@@ -182,13 +182,13 @@ namespace VelmeDor
                                 indexcalc = str.IndexOf("\",");
                                 if (indexcalc > 0)
                                 {
-                                    string indexQuotes = str.Substring(0, indexcalc - 1);
+                                    string indexQuotes = str.Substring(0, indexcalc);
                                     indexQuotes = indexQuotes.Replace(",", "@&*%");
                                     sb.Append(indexQuotes + ",");
                                 }
                                 else
                                 {
-                                    string indexQuotes = str.Substring(0, str.Length - 2);
+                                    string indexQuotes = str.Substring(0, str.Length - 1);
                                     indexQuotes = indexQuotes.Replace(",", "@&*%");
                                     sb.Append(indexQuotes);
                                     break;
@@ -335,12 +335,11 @@ namespace VelmeDor
 
             str = str.Replace("|", "@@##$$%%");             // Replacing | with a special characters
             
-            
+            str = str.Replace("~", "%^&*");
             str = str.Replace("^", "##$$%%@@");
             str = str.Replace("\"\"\"\"", "^");             // 4 " in my string to show full details
 
             str = str.Replace("\"\"", "|");
-            str = str.Replace("~", "%^&*");
 
             try
             {
@@ -367,9 +366,9 @@ namespace VelmeDor
                         while ((((endQ = str.IndexOf("\",")) < 0) && (str[str.Length - 1] != '"')) || (str.Length == 1))
                         {
                             string newStr = ftt.ReadLine();
-                            newStr = newStr.Replace("^", "##$$%%@@");
-                            newStr = newStr.Replace("~", "%^&*");
                             newStr = newStr.Replace("|", "@@##$$%%");             // Replacing | with a special characters
+                            newStr = newStr.Replace("~", "%^&*");
+                            newStr = newStr.Replace("^", "##$$%%@@");
                             newStr = newStr.Replace("\"\"\"\"", "^");             // 4 " in my string to show full details
                             newStr = newStr.Replace("\"\"", "|");
                             if (str.Length == 1 || newStr.Length == 1)
@@ -417,13 +416,13 @@ namespace VelmeDor
                                 indexcalc = str.IndexOf("\",");
                                 if (indexcalc > 0)
                                 {
-                                    string indexQuotes = str.Substring(0, indexcalc - 1);
+                                    string indexQuotes = str.Substring(0, indexcalc);
                                     indexQuotes = indexQuotes.Replace(",", "@&*%");
                                     sb.Append(indexQuotes + ",");
                                 }
                                 else
                                 {
-                                    string indexQuotes = str.Substring(0, str.Length - 2);
+                                    string indexQuotes = str.Substring(0, str.Length - 1);
                                     indexQuotes = indexQuotes.Replace(",", "@&*%");
                                     sb.Append(indexQuotes);
                                     break;
@@ -756,8 +755,8 @@ namespace VelmeDor
         }
 
         /// <summary>
-        /// Writes one row. An empty or null value is written as a single comma and skips the
-        /// separator logic below, so a trailing empty field still ends the row with a comma.
+        /// Writes one row. An empty or null value is written as nothing but its separator, so
+        /// ["a", ""] gives "a," and reads back as two fields.
         /// </summary>
         public static void writeArrayToCSV(string destinationFile, string[] writeString, bool append)
         {
@@ -773,7 +772,10 @@ namespace VelmeDor
 
                         if ((writeString[i] == "") || (writeString[i] == null))
                         {
-                            sb.Append(",");
+                            if (i < (writeString.Length - 1))
+                            {
+                                sb.Append(",");
+                            }
                         }
                         else
                         {
@@ -833,7 +835,10 @@ namespace VelmeDor
 
                         if ((writeString[i] == "") || (writeString[i] == null))
                         {
-                            sb.Append(",");
+                            if (i < (writeString.Length - 1))
+                            {
+                                sb.Append(",");
+                            }
                         }
                         else
                         {

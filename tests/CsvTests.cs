@@ -49,6 +49,15 @@ namespace VelmeDor.Tests
         }
 
         [Fact]
+        public void ReadsTildesAndQuotedFieldsStartingWithComma()
+        {
+            Assert.Equal(new[] { "a~b", "c" }, Fields("a~b,c"));
+            Assert.Equal(new[] { "x", "a\nb~c" }, Fields("x,\"a\nb~c\""));
+            Assert.Equal(new[] { ",abc", "x" }, Fields("\",abc\",x"));
+            Assert.Equal(new[] { "x", ",abc" }, Fields("x,\",abc\""));
+        }
+
+        [Fact]
         public void ReadsCsvIntoDataTable()
         {
             string file = Write("in.csv", "id,city\n1,\"Oslo, NO\"\n2,Rome\n");
@@ -70,6 +79,19 @@ namespace VelmeDor.Tests
             SoltazoCSVIF.writeArrayToCSV(file, new[] { "second" }, true);
 
             Assert.Equal(new[] { "plain,\"a,b\",\"say \"\"hi\"\"\"", "second" }, File.ReadAllLines(file));
+        }
+
+        [Fact]
+        public void WritesEmptyValuesAsOneFieldEach()
+        {
+            string file = Path.Combine(dir, "out.csv");
+
+            SoltazoCSVIF.writeArrayToCSV(file, new[] { "a", "" }, false);
+            SoltazoCSVIF.writeArrayToCSV(file, new[] { "", "b" }, true);
+            SoltazoCSVIF.writeArrayToCSV(file, new[] { "x", null, "z" }, true, Constants.DBG_NOBUG, "");
+
+            Assert.Equal(new[] { "a,", ",b", "x,,z" }, File.ReadAllLines(file));
+            Assert.Equal(new[] { "a", "" }, Fields("a,"));
         }
 
         [Fact]
