@@ -32,6 +32,14 @@ namespace VelmeDor
 			Workbook workBook;
 			Workbook sourceBook;
 				
+			// The folder is created before the copy, so the copy can land in a new destination
+			// folder.
+			if (!Directory.Exists(fileDirectoryPath))
+			{
+				// create what doesn't exist
+				Directory.CreateDirectory(fileDirectoryPath);
+			}
+
 			if (File.Exists(sourceFile))
 			{	
 				// appending prefix Osmtemp to sourceFile to have uniqueness
@@ -41,14 +49,6 @@ namespace VelmeDor
 			else
 			{
 				return 3;
-			}
-
-			// The copy happens before this check, so the destination folder must already exist for
-			// the copy to land there.
-			if (!Directory.Exists(fileDirectoryPath))
-			{
-				// create what doesn't exist
-				Directory.CreateDirectory(fileDirectoryPath);
 			}
 
 			excelApp = new Microsoft.Office.Interop.Excel.ApplicationClass();
@@ -135,9 +135,8 @@ namespace VelmeDor
 				// nothing was saved.
 				if (dr == DialogResult.Retry) 
 				{
-					// A retry calls this method again, and its return code is dropped, so after
-					// any retry this call returns 1 whatever the second attempt gave.
-					convertTexttoXLS(sourceFile, destinationFile);
+					// A retry calls this method again and answers what the retry answered.
+					return convertTexttoXLS(sourceFile, destinationFile);
 				}
 				else if (dr == DialogResult.Cancel) 
 				{
@@ -165,6 +164,14 @@ namespace VelmeDor
 			Workbook workBook;
 			Workbook sourceBook;
 				
+			// The folder is created before the copy, so the copy can land in a new destination
+			// folder.
+			if (!Directory.Exists(fileDirectoryPath))
+			{
+				// create what doesn't exist
+				Directory.CreateDirectory(fileDirectoryPath);
+			}
+
 			if (File.Exists(sourceFile))
 			{	
 				// appending prefix Osmtemp to sourceFile to have uniqueness
@@ -174,12 +181,6 @@ namespace VelmeDor
 			else
 			{
 				return 3;
-			}
-			
-			if (!Directory.Exists(fileDirectoryPath))
-			{
-				// create what doesn't exist
-				Directory.CreateDirectory(fileDirectoryPath);
 			}
 
 			excelApp = new Microsoft.Office.Interop.Excel.ApplicationClass();

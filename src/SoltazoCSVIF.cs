@@ -943,9 +943,8 @@ namespace VelmeDor
                 SoltazoFileRW.SoltazoFileDelete(tempFile, false);
                 return Constants.ACTIONSUCCESS;
             }
-            catch (Exception e)
+            catch (Exception)
             {
-                convertCSVtoText(sourceFile, destinationFile);
                 return Constants.ACTIONFAILED;
             }
         }

@@ -110,6 +110,15 @@ namespace VelmeDor.Tests
         }
 
         [Fact]
+        public void ConvertCsvToTextIntoAFolderFails()
+        {
+            string source = Write("in.csv", "a,b\n");
+            Directory.CreateDirectory(Path.Combine(dir, "folder"));
+
+            Assert.Equal(Constants.ACTIONFAILED, SoltazoCSVIF.convertCSVtoText(source, Path.Combine(dir, "folder")));
+        }
+
+        [Fact]
         public void ConvertsTextToCsv()
         {
             string source = Write("in.txt", "a\tb,c\n\n1\t2\n");

@@ -36,6 +36,19 @@ namespace VelmeDor.Tests
         }
 
         [Fact]
+        public void ConvertsXlsIntoANewFolder()
+        {
+            string xls = Path.Combine(dir, "book.xls");
+            File.WriteAllText(Path.Combine(dir, "in.txt"), "a\tb\n");
+            OsmxlsIF.convertTexttoXLS(Path.Combine(dir, "in.txt"), xls);
+
+            Assert.Equal(1, OsmxlsIF.convertXLStoText(xls, Path.Combine(dir, "new1", "out.txt")));
+            Assert.Equal(1, OsmxlsIF.convertXLStoCSV(xls, Path.Combine(dir, "new2", "out.csv")));
+            Assert.Equal("a\tb", File.ReadAllText(Path.Combine(dir, "new1", "out.txt")).TrimEnd());
+            Assert.Equal("a,b", File.ReadAllText(Path.Combine(dir, "new2", "out.csv")).TrimEnd());
+        }
+
+        [Fact]
         public void MissingSourceAnswersFileNotFound()
         {
             string missing = Path.Combine(dir, "none.xls");
