@@ -660,7 +660,7 @@ namespace VelmeDor
         }
 
         /// <summary>
-        /// Opens the file itself. The reader is not closed here.
+        /// Opens the file itself and closes it once the rows are read.
         /// </summary>
         public static DataTable readCSVinDT(string inputFile)
         {
@@ -699,6 +699,7 @@ namespace VelmeDor
                 dt.Rows.Add(strArr);
                 recCount++;
             }
+            ftt.Close();
 
             return dt;
         }

@@ -55,6 +55,10 @@ namespace VelmeDor.Tests
             Assert.Equal(new[] { "x", "a\nb~c" }, Fields("x,\"a\nb~c\""));
             Assert.Equal(new[] { ",abc", "x" }, Fields("\",abc\",x"));
             Assert.Equal(new[] { "x", ",abc" }, Fields("x,\",abc\""));
+            using (StreamReader reader = new StreamReader(new MemoryStream(System.Text.Encoding.UTF8.GetBytes("x,\",abc\""))))
+            {
+                Assert.Equal("x~,abc", SoltazoCSVIF.readNextLine(reader, Constants.DBG_NOBUG, ""));
+            }
         }
 
         [Fact]
@@ -68,6 +72,7 @@ namespace VelmeDor.Tests
             Assert.Equal(2, dt.Rows.Count);
             Assert.Equal("Oslo, NO", dt.Rows[0]["city"]);
             Assert.Equal("Rome", dt.Rows[1]["city"]);
+            File.WriteAllText(file, "closed");
         }
 
         [Fact]
