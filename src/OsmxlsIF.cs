@@ -29,7 +29,7 @@ namespace VelmeDor
 			SoltazoFileRW.SoltazoFileDelete(destinationFile, true);
 
 			Microsoft.Office.Interop.Excel.Application excelApp;
-			Workbook workBook;
+			Workbook workBook = null;
 			Workbook sourceBook;
 				
 			// The folder is created before the copy, so the copy can land in a new destination
@@ -56,10 +56,11 @@ namespace VelmeDor
 			// An empty workbook is added before the real one is opened, so Excel has a book loaded
 			// besides the one being saved.
 			sourceBook = excelApp.Workbooks.Add(XlWBATemplate.xlWBATWorksheet);
-			workBook = excelApp.Workbooks.Open(fileSourceTempPath, 0, false, 5, "", "", false, XlPlatform.xlWindows, "", true, false, 0, true, false, false);
 
 			try
 			{
+				// The open is inside the try, so Excel is quit also when the copy can't be opened.
+				workBook = excelApp.Workbooks.Open(fileSourceTempPath, 0, false, 5, "", "", false, XlPlatform.xlWindows, "", true, false, 0, true, false, false);
 				excelApp.AlertBeforeOverwriting = false;
 				// 20 - reprents tab delimited
 				workBook.SaveAs(destinationFile, XlFileFormat.xlTextWindows, Type.Missing, Type.Missing, false, false, XlSaveAsAccessMode.xlExclusive, XlSaveConflictResolution.xlLocalSessionChanges, false, Type.Missing, Type.Missing, Type.Missing);
@@ -71,7 +72,7 @@ namespace VelmeDor
 			{
 				SoltazoFileRW.SoltazoMessageBox("IdeaList", "I0078 - XTT: file " + destinationFile + " is locked", 1);
 				SoltazoFileRW.SoltazoWriteToStream(Constants.IdeaListLogFile, "SoltazoXLSIF 76: " + ex.Message, true);
-				workBook.Close(true, fileSourceTempPath, Type.Missing);
+				if (workBook != null) workBook.Close(true, fileSourceTempPath, Type.Missing);
 				excelApp.Quit();
 				return -1;
 			}
@@ -102,7 +103,7 @@ namespace VelmeDor
 			}
 
 			Microsoft.Office.Interop.Excel.Application excelApp;
-			Workbook workBook;
+			Workbook workBook = null;
 			Workbook sourceBook;
 			DialogResult dr;
 			
@@ -110,13 +111,13 @@ namespace VelmeDor
 			excelApp.Visible = false;
 			
 			sourceBook = excelApp.Workbooks.Add(XlWBATemplate.xlWBATWorksheet);
-			// The text file is opened read-only, so the source itself is never changed by the
-			// save.
-			workBook = excelApp.Workbooks.Open(sourceFile, 0, true, 1, "", "", true, XlPlatform.xlWindows, "", true, false, 0, false, false, false);
 			excelApp.AlertBeforeOverwriting = false;
 
 			try
 			{
+				// The text file is opened read-only, so the source itself is never changed by the
+				// save. The open is inside the try, so Excel is quit also when it fails.
+				workBook = excelApp.Workbooks.Open(sourceFile, 0, true, 1, "", "", true, XlPlatform.xlWindows, "", true, false, 0, false, false, false);
 				workBook.SaveAs(destinationFile, XlFileFormat.xlWorkbookNormal, Type.Missing, Type.Missing, false, false, XlSaveAsAccessMode.xlExclusive,
 				Type.Missing, Type.Missing, Type.Missing, Type.Missing, Type.Missing);
 				workBook.Close(false, sourceFile, Type.Missing);
@@ -124,7 +125,7 @@ namespace VelmeDor
 			}
 			catch (Exception ex)
 			{
-				workBook.Close(false, sourceFile, Type.Missing);
+				if (workBook != null) workBook.Close(false, sourceFile, Type.Missing);
 				excelApp.Quit();
 				SoltazoFileRW.SoltazoWriteToStream(Constants.IdeaListLogFile, "SoltazoXLSIF 128: " + ex.Message, true);
 				dr = SoltazoFileRW.SoltazoMessageBox("IdeaList", "I00130 - CTX : The file " + destinationFile + 
@@ -161,7 +162,7 @@ namespace VelmeDor
 			SoltazoFileRW.SoltazoFileDelete(destinationFile, true);
 
 			Microsoft.Office.Interop.Excel.Application excelApp;
-			Workbook workBook;
+			Workbook workBook = null;
 			Workbook sourceBook;
 				
 			// The folder is created before the copy, so the copy can land in a new destination
@@ -186,10 +187,11 @@ namespace VelmeDor
 			excelApp = new Microsoft.Office.Interop.Excel.ApplicationClass();
 			excelApp.Visible = false;
 			sourceBook = excelApp.Workbooks.Add(XlWBATemplate.xlWBATWorksheet);
-			workBook = excelApp.Workbooks.Open(fileSourceTempPath, 0, false, 5, "", "", false, XlPlatform.xlWindows, "", true, false, 0, true, false, false);
 
 			try
 			{
+				// The open is inside the try, so Excel is quit also when the copy can't be opened.
+				workBook = excelApp.Workbooks.Open(fileSourceTempPath, 0, false, 5, "", "", false, XlPlatform.xlWindows, "", true, false, 0, true, false, false);
 				excelApp.AlertBeforeOverwriting = false;
 				workBook.SaveAs(destinationFile, XlFileFormat.xlCSVWindows, Type.Missing, Type.Missing, false, false, XlSaveAsAccessMode.xlExclusive, 
 					XlSaveConflictResolution.xlLocalSessionChanges, false, Type.Missing, Type.Missing, Type.Missing);
@@ -201,7 +203,7 @@ namespace VelmeDor
 			{
 				SoltazoFileRW.SoltazoMessageBox("IdeaList", "I0078 - XTT: file " + destinationFile + " is locked", 1);
 				SoltazoFileRW.SoltazoWriteToStream(Constants.IdeaListLogFile, "SoltazoXLSIF 76: " + ex.Message, true);
-				workBook.Close(true, fileSourceTempPath, Type.Missing);
+				if (workBook != null) workBook.Close(true, fileSourceTempPath, Type.Missing);
 				excelApp.Quit();
 				return -1;
 			}
