@@ -34,7 +34,7 @@ namespace VelmeDor
         public const string EXP_MSG = "VelmeDor 6919001: ";
 
         public static string IdeaListLogFile  = System.Windows.Forms.Application.StartupPath + @"\IdeaList.Log";
-        public static string fileIFLog = System.Windows.Forms.Application.StartupPath + @"VelmeDor.Log";
+        public static string fileIFLog = System.Windows.Forms.Application.StartupPath + @"\VelmeDor.Log";
 
     }
 }

@@ -285,7 +285,7 @@ namespace VelmeDor
             }
             catch (Exception e)
             {
-                string errorLogFile = Application.StartupPath + "SoltazoERRLog.txt";
+                string errorLogFile = Application.StartupPath + @"\SoltazoERRLog.txt";
                 StreamWriter errSW = new StreamWriter(errorLogFile, true);
                 string errLine = "SoltazoFilIF Readline" + e.Message;
                 errSW.WriteLine(errLine);
@@ -511,7 +511,7 @@ namespace VelmeDor
             
             catch (Exception e)
             {
-                string errorLogFile = Application.StartupPath + "SoltazoERRLog.txt";
+                string errorLogFile = Application.StartupPath + @"\SoltazoERRLog.txt";
                 StreamWriter errSW = new StreamWriter(errorLogFile, true);
                 string errLine = "SoltazoFilIF Readline" + e.Message;
                 errSW.WriteLine(errLine);
@@ -566,7 +566,7 @@ namespace VelmeDor
             }
             catch (Exception e)
             {
-                string errorLogFile = Application.StartupPath + "SoltazoERRLog.txt";
+                string errorLogFile = Application.StartupPath + @"\SoltazoERRLog.txt";
                 StreamWriter errSW = new StreamWriter(errorLogFile, true);
                 string errLine = "SoltazoFilIF readNextLineiNArray" + e.Message;
                 errSW.WriteLine(errLine);
@@ -600,7 +600,7 @@ namespace VelmeDor
             }
             catch (Exception e)
             {
-                string errorLogFile = Application.StartupPath + "SoltazoERRLog.txt";
+                string errorLogFile = Application.StartupPath + @"\SoltazoERRLog.txt";
                 StreamWriter errSW = new StreamWriter(errorLogFile, true);
                 string errLine = "SoltazoFilIF readNextLineiNArray" + e.Message;
                 errSW.WriteLine(errLine);
@@ -894,6 +894,8 @@ namespace VelmeDor
 
 
             string tempFile = destDir + "\\Osmtemp" + sourceFilename;
+            StreamReader reader = null;
+            StreamWriter writer = null;
 
             try
             {
@@ -922,8 +924,8 @@ namespace VelmeDor
                         SoltazoFileRW.SoltazoFileDelete(destinationFile, false);
                     }
                 }
-                StreamReader reader = new StreamReader(tempFile);
-                StreamWriter writer = new StreamWriter(destinationFile);
+                reader = new StreamReader(tempFile);
+                writer = new StreamWriter(destinationFile);
 
                 string[] str;
 
@@ -946,6 +948,8 @@ namespace VelmeDor
             }
             catch (Exception)
             {
+                if (writer != null) writer.Close();
+                if (reader != null) reader.Close();
                 return Constants.ACTIONFAILED;
             }
         }
@@ -961,6 +965,8 @@ namespace VelmeDor
             {
                 logSB.Append("convertCSVtoText:: " + sourceFile + " , " + destinationFile + " , " + debugLevel + " , " + debugFile);
             }
+            StreamReader reader = null;
+            StreamWriter writer = null;
             try
             {
 
@@ -995,8 +1001,8 @@ namespace VelmeDor
                         SoltazoFileRW.SoltazoFileDelete(destinationFile, false);
                     }
                 }
-                StreamReader reader = new StreamReader(tempFile);
-                StreamWriter writer = new StreamWriter(destinationFile);
+                reader = new StreamReader(tempFile);
+                writer = new StreamWriter(destinationFile);
 
                 if (debugLevel >= Constants.DBG_MAJOR)
                     logSB.Append(":: Before reading the records \r\n");
@@ -1027,6 +1033,8 @@ namespace VelmeDor
             }
             catch (Exception e)
             {
+                if (writer != null) writer.Close();
+                if (reader != null) reader.Close();
                 logSB.Append(Constants.EXP_MSG + "convertCSVtoText" + e.Message);
                 // Below DBG_EXCEPTIONS the failure goes to the shared library log instead of
                 // debugFile.
