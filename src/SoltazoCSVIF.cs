@@ -73,7 +73,6 @@ namespace VelmeDor
             }
             StringBuilder sb = new StringBuilder();
 
-            string bmk = str;
             // Order matters: literal "|" and "^" are moved out of the way first, because both
             // characters are reused below as markers for escaped quotes.
             str = str.Replace("|", "@@##$$%%");             // Replacing | with a special characters
@@ -113,11 +112,10 @@ namespace VelmeDor
                     if (str.StartsWith("\""))
                     {
 
-                        int endQ = -1;
                         // Keeps reading while no closing quote followed by a comma exists and the
                         // text does not end in a quote. A lone '"' (length 1) also counts as still
                         // open.
-                        while ((((endQ = str.IndexOf("\",")) < 0) && (str[str.Length - 1] != '"')) || (str.Length == 1))
+                        while (((str.IndexOf("\",") < 0) && (str[str.Length - 1] != '"')) || (str.Length == 1))
                         {
                             // Continuation lines get the same substitutions in the same order as
                             // the first line, so the markers mean the same thing across the joined
@@ -141,8 +139,7 @@ namespace VelmeDor
                         }
                     
 
-                        int indexcalc = -1;
-                        indexcalc = str.IndexOf("\",");
+                        int indexcalc = str.IndexOf("\",");
                         // The closing quote was found before a comma. Take the text between the
                         // quotes. Commas inside it are hidden as "@&*%" so they are not turned
                         // into separators later.
@@ -229,8 +226,7 @@ namespace VelmeDor
 
                     else
                     {
-                        int endQ = -1;
-                        endQ = str.IndexOf(",");
+                        int endQ = str.IndexOf(",");
                         // Unquoted field. A comma at index 0 (empty field) falls through to the
                         // branch below.
                         if (endQ > 0)
@@ -263,7 +259,7 @@ namespace VelmeDor
                             }
                             else
                             {
-                                sub = str.Substring(0, str.Length);
+                                sub = str;
                                 if (sub.StartsWith("|"))
                                 {
                                     sub = sub.Remove(0, 1);
@@ -307,8 +303,6 @@ namespace VelmeDor
             sb = sb.Replace("##$$%%@@", "^");
 
            
-            str = str.Replace("^", "##$$%%@@");
-
             if (debug) MessageBox.Show("prcessed = " + sb);
 
             return sb.ToString();
@@ -325,11 +319,9 @@ namespace VelmeDor
             {
                 return null;
             }
-            string dbgFile = Application.StartupPath + @"\IF_logfile.txt";
             
             StringBuilder sb = new StringBuilder();
 
-            string bmk = str;
             
             
 
@@ -362,8 +354,7 @@ namespace VelmeDor
                     if (str.StartsWith("\""))
                     {
 
-                        int endQ = -1;
-                        while ((((endQ = str.IndexOf("\",")) < 0) && (str[str.Length - 1] != '"')) || (str.Length == 1))
+                        while (((str.IndexOf("\",") < 0) && (str[str.Length - 1] != '"')) || (str.Length == 1))
                         {
                             string newStr = ftt.ReadLine();
                             newStr = newStr.Replace("|", "@@##$$%%");             // Replacing | with a special characters
@@ -382,8 +373,7 @@ namespace VelmeDor
                         }
                        
 
-                        int indexcalc = -1;
-                        indexcalc = str.IndexOf("\",");
+                        int indexcalc = str.IndexOf("\",");
                         if (indexcalc > 0)
                         {
                             string indexQuotes = "";
@@ -459,8 +449,7 @@ namespace VelmeDor
 
                     else
                     {
-                        int endQ = -1;
-                        endQ = str.IndexOf(",");
+                        int endQ = str.IndexOf(",");
                         if (endQ > 0)
                         {
                             string sub = str.Substring(0, endQ);
@@ -489,7 +478,7 @@ namespace VelmeDor
                             }
                             else
                             {
-                                sub = str.Substring(0, str.Length );
+                                sub = str;
                                 if (sub.StartsWith("|"))
                                 {
                                     sub = sub.Remove(0, 1);
@@ -530,8 +519,6 @@ namespace VelmeDor
             sb = sb.Replace("##$$%%@@", "^");
 
             
-            str = str.Replace("^", "##$$%%@@");
-
             if (debug) MessageBox.Show("prcessed = " + sb);
             
             return sb.ToString();
@@ -622,12 +609,11 @@ namespace VelmeDor
             string[] sArr;
             sArr = readNextLineInArray(ftt);
 
-            int recCount = 0;
             int size = 0;
             int i2 = 0;
             while (i2 < sArr.Length)
             {
-                dt.Columns.Add((sArr[i2]).ToString());
+                dt.Columns.Add(sArr[i2]);
                 size++;
                 i2++;
             }
@@ -648,11 +634,10 @@ namespace VelmeDor
                     strArr[i1] = getStrArr[i1];
                     if (debug)
                     {
-                        MessageBox.Show("getStr[=" + i1 + "]" + getStrArr[i1].ToString());
+                        MessageBox.Show("getStr[=" + i1 + "]" + getStrArr[i1]);
                     }
                 }
                 dt.Rows.Add(strArr);
-                recCount++;
             }
 
 
@@ -669,12 +654,11 @@ namespace VelmeDor
             string[] sArr;
             sArr = readNextLineInArray(ftt);
 
-            int recCount = 0;
             int size = 0;
             int i2 = 0;
             while (i2 < sArr.Length)
             {
-                dt.Columns.Add((sArr[i2]).ToString());
+                dt.Columns.Add(sArr[i2]);
                 size++;
                 i2++;
             }
@@ -693,11 +677,10 @@ namespace VelmeDor
                     strArr[i1] = getStrArr[i1];
                     if (debug)
                     {
-                        MessageBox.Show("getStr[=" + i1 + "]" + getStrArr[i1].ToString());
+                        MessageBox.Show("getStr[=" + i1 + "]" + getStrArr[i1]);
                     }
                 }
                 dt.Rows.Add(strArr);
-                recCount++;
             }
             ftt.Close();
 
@@ -710,12 +693,11 @@ namespace VelmeDor
             string[] sArr;
             sArr = readNextLineInArray(ftt);
 
-            int recCount = 0;
             int size = 0;
             int i2 = 0;
             while (i2 < (sArr.Length)) 
             {
-                dt.Columns.Add((sArr[i2]).ToString());
+                dt.Columns.Add(sArr[i2]);
                 size++;
                 i2++;
             }
@@ -734,11 +716,10 @@ namespace VelmeDor
                     strArr[i1] = getStrArr[i1];
                     if (debug) 
                     {
-                        MessageBox.Show("getStr[=" + i1 + "]" + getStrArr[i1].ToString());
+                        MessageBox.Show("getStr[=" + i1 + "]" + getStrArr[i1]);
                     }
                 }
                 dt.Rows.Add(strArr);
-                recCount++;
             }
             
 
@@ -767,8 +748,7 @@ namespace VelmeDor
             {
                 try
                 {
-                    int i;
-                    for (i = 0; i < (writeString.Length); i++)
+                    for (int i = 0; i < (writeString.Length); i++)
                     {
 
                         if ((writeString[i] == "") || (writeString[i] == null))
@@ -781,8 +761,7 @@ namespace VelmeDor
                         else
                         {
                             string testString = null;
-                            int quoteTest = -1;
-                            quoteTest = writeString[i].IndexOf("\"");
+                            int quoteTest = writeString[i].IndexOf("\"");
                             // Values containing a quote have every quote doubled and are then
                             // wrapped. Example: a"b is written as "a""b". This also changes the
                             // caller's array element.
@@ -805,7 +784,6 @@ namespace VelmeDor
                             {
                                 sb.Append(",");
                             }
-                            testString = null;
                         }
                     }
 
@@ -830,8 +808,7 @@ namespace VelmeDor
             {
                 try
                 {
-                    int i;
-                    for (i = 0; i < (writeString.Length); i++)
+                    for (int i = 0; i < (writeString.Length); i++)
                     {
 
                         if ((writeString[i] == "") || (writeString[i] == null))
@@ -844,8 +821,7 @@ namespace VelmeDor
                         else
                         {
                             string testString = null;
-                            int quoteTest = -1;
-                            quoteTest = writeString[i].IndexOf("\"");
+                            int quoteTest = writeString[i].IndexOf("\"");
                             if (quoteTest >= 0)
                             {
                                 writeString[i] = writeString[i].Replace("\"", "\"\"");
@@ -864,7 +840,6 @@ namespace VelmeDor
                             {
                                 sb.Append(",");
                             }
-                            testString = null;
                         }
                     }
 
@@ -890,7 +865,6 @@ namespace VelmeDor
         {
             string destDir = Path.GetDirectoryName(destinationFile);
             string sourceFilename = Path.GetFileName(sourceFile);
-            string sorceDir = Path.GetDirectoryName(sourceFile);
 
 
             string tempFile = destDir + "\\Osmtemp" + sourceFilename;
@@ -917,8 +891,7 @@ namespace VelmeDor
                 }
                 if (File.Exists(destinationFile))
                 {
-                    int retVal;
-                    retVal = SoltazoFileRW.SoltazoFileDelete(destinationFile, false);
+                    int retVal = SoltazoFileRW.SoltazoFileDelete(destinationFile, false);
                     if (retVal != Constants.ACTIONSUCCESS)
                     {
                         SoltazoFileRW.SoltazoFileDelete(destinationFile, false);
@@ -935,7 +908,7 @@ namespace VelmeDor
                     // Every field, including the last, is followed by a tab.
                     for (int i = 0; i < str.Length; i++)
                     {
-                        temp = temp + str[i].ToString() + "\t";
+                        temp = temp + str[i] + "\t";
                     }
                     writer.WriteLine(temp);
                 }
@@ -973,7 +946,6 @@ namespace VelmeDor
 
                 string destDir = Path.GetDirectoryName(destinationFile);
                 string sourceFilename = Path.GetFileName(sourceFile);
-                string sorceDir = Path.GetDirectoryName(sourceFile);
 
 
                 string tempFile = destDir + "\\Osmtemp" + sourceFilename;
@@ -994,8 +966,7 @@ namespace VelmeDor
                 }
                 if (File.Exists(destinationFile))
                 {
-                    int retVal;
-                    retVal = SoltazoFileRW.SoltazoFileDelete(destinationFile, false);
+                    int retVal = SoltazoFileRW.SoltazoFileDelete(destinationFile, false);
                     if (retVal != Constants.ACTIONSUCCESS)
                     {
                         SoltazoFileRW.SoltazoFileDelete(destinationFile, false);
@@ -1015,7 +986,7 @@ namespace VelmeDor
                         logSB.Append(":: Line Read Length = " + str.Length + "\r\n");
                     for (int i = 0; i < str.Length; i++)
                     {
-                        temp = temp + str[i].ToString() + "\t";
+                        temp = temp + str[i] + "\t";
                     }
                     writer.WriteLine(temp);
                 }
@@ -1075,7 +1046,7 @@ namespace VelmeDor
                 {
                     if (str != "")
                     {
-                        strArr = str.ToString().Split('\t');
+                        strArr = str.Split('\t');
                         // Opens and closes the destination once per line, because writeArrayToCSV
                         // owns its writer.
                         writeArrayToCSV(destinationFile, strArr, true);
@@ -1111,7 +1082,7 @@ namespace VelmeDor
                 {
                     if (str != "")
                     {
-                        strArr = str.ToString().Split('\t');
+                        strArr = str.Split('\t');
                         writeArrayToCSV(destinationFile, strArr, true, debugLevel, debugFile);
                     }
                 }
@@ -1120,7 +1091,6 @@ namespace VelmeDor
             catch (Exception e)
             {
                 reader.Close();
-                string logLine = "VelmeDor - 1047 : Exception Occurred : \r\n" + e.Message;
                 // Any debug level above DBG_NOBUG sends the message to debugFile; otherwise it
                 // goes to the shared library log.
                 if (debugLevel > Constants.DBG_NOBUG)
