@@ -338,13 +338,13 @@ namespace VelmeDor
                 while (true)
                 {
 
-                    bool startsWithQuotes = false;
+                    bool startsWithQuotesPipe = false;
                     bool startsWithQuotesCaret = false;
 
                     if (str.StartsWith("|"))
                     {
                         str = str.Remove(0, 1);
-                        startsWithQuotes = true;
+                        startsWithQuotesPipe = true;
                     }
                     else if (str.StartsWith("^"))
                     {
@@ -377,7 +377,7 @@ namespace VelmeDor
                         if (indexcalc > 0)
                         {
                             string indexQuotes = "";
-                            if (startsWithQuotes)
+                            if (startsWithQuotesPipe)
                             {
                                 indexQuotes = str.Substring(0, indexcalc);
                             }
@@ -421,7 +421,7 @@ namespace VelmeDor
                             else
                             {
                                 string indexQuotes = "";
-                                if (startsWithQuotes)
+                                if (startsWithQuotesPipe)
                                 {
                                     indexQuotes = str.Substring(0, str.Length - 1);
                                 }
@@ -743,7 +743,7 @@ namespace VelmeDor
         public static void writeArrayToCSV(string destinationFile, string[] writeString, bool append)
         {
             StringBuilder sb = new StringBuilder();
-            StreamWriter return_1 = new StreamWriter(destinationFile, append);
+            StreamWriter writer = new StreamWriter(destinationFile, append);
             if (debug) MessageBox.Show("le = " + writeString.Length);
             {
                 try
@@ -787,13 +787,13 @@ namespace VelmeDor
                         }
                     }
 
-                    return_1.WriteLine(sb.ToString());
-                    return_1.Flush();
-                    return_1.Close();
+                    writer.WriteLine(sb.ToString());
+                    writer.Flush();
+                    writer.Close();
                 }
                 catch (Exception e)
                 {
-                    return_1.Close();
+                    writer.Close();
                     MessageBox.Show("SoltazoFileRead - F306: " + e.Message);
                 }
             }
@@ -803,7 +803,7 @@ namespace VelmeDor
         public static void writeArrayToCSV(string destinationFile, string[] writeString, bool append, int debugLevel, string debugFile)
         {
             StringBuilder sb = new StringBuilder();
-            StreamWriter return_1 = new StreamWriter(destinationFile, append);
+            StreamWriter writer = new StreamWriter(destinationFile, append);
             if (debug) MessageBox.Show("le = " + writeString.Length);
             {
                 try
@@ -843,13 +843,13 @@ namespace VelmeDor
                         }
                     }
 
-                    return_1.WriteLine(sb.ToString());
-                    return_1.Flush();
-                    return_1.Close();
+                    writer.WriteLine(sb.ToString());
+                    writer.Flush();
+                    writer.Close();
                 }
                 catch (Exception e)
                 {
-                    return_1.Close();
+                    writer.Close();
                     MessageBox.Show("SoltazoFileRead - F306: " + e.Message);
                 }
             }
