@@ -18,7 +18,6 @@ namespace VelmeDor
 			// and converting the temp file than to .txt file format.
 			string fileDirectoryPath = Path.GetDirectoryName(destinationFile);
 			string fileName = Path.GetFileName(sourceFile);
-			string fileSourcePath = Path.GetDirectoryName(sourceFile);
 			// The temp copy sits in the destination directory, not the source one, so only the
 			// destination folder needs write access; the name is "Osmtemp" plus the source file
 			// name, e.g. "Osmtemp book.xls".
@@ -30,7 +29,6 @@ namespace VelmeDor
 
 			Microsoft.Office.Interop.Excel.Application excelApp;
 			Workbook workBook = null;
-			Workbook sourceBook;
 				
 			// The folder is created before the copy, so the copy can land in a new destination
 			// folder.
@@ -48,14 +46,14 @@ namespace VelmeDor
 			}
 			else
 			{
-				return 3;
+				return Constants.FILENOTFOUND;
 			}
 
 			excelApp = new Microsoft.Office.Interop.Excel.ApplicationClass();
 			excelApp.Visible = false;
 			// An empty workbook is added before the real one is opened, so Excel has a book loaded
 			// besides the one being saved.
-			sourceBook = excelApp.Workbooks.Add(XlWBATemplate.xlWBATWorksheet);
+			excelApp.Workbooks.Add(XlWBATemplate.xlWBATWorksheet);
 
 			try
 			{
@@ -70,17 +68,17 @@ namespace VelmeDor
 			}
 			catch (System.Exception ex)
 			{
-				SoltazoFileRW.SoltazoMessageBox("IdeaList", "I0078 - XTT: file " + destinationFile + " is locked", 1);
+				SoltazoFileRW.SoltazoMessageBox("IdeaList", "I0078 - XTT: file " + destinationFile + " is locked", Constants.ERROR_ICON);
 				SoltazoFileRW.SoltazoWriteToStream(Constants.IdeaListLogFile, "SoltazoXLSIF 76: " + ex.Message, true);
 				if (workBook != null) workBook.Close(true, fileSourceTempPath, Type.Missing);
 				excelApp.Quit();
-				return -1;
+				return Constants.ACTIONFAILED;
 			}
 		
 			// The temp copy is deleted only on success; the catch path returns before here, so the
 			// copy stays until the next run deletes it before copying again.
 			SoltazoFileRW.SoltazoFileDelete(fileSourceTempPath, false);
-			return 1;
+			return Constants.ACTIONSUCCESS;
 		}
 
 		// retcode, 1 success, 2 dest file present, 3 file not found
@@ -90,27 +88,26 @@ namespace VelmeDor
 			
 			if (!File.Exists(sourceFile))
 			{
-				return 3;
+				return Constants.FILENOTFOUND;
 			}
 			
 			retcode = SoltazoFileRW.SoltazoFileDelete(destinationFile, true);
 
 			// A delete result of 2 or -1 means the old destination could not be removed, and the
 			// conversion stops before Excel is started.
-			if (retcode == 2 || retcode == -1)
+			if (retcode == Constants.ACTIONCANCEL || retcode == Constants.ACTIONFAILED)
 			{
-				return 2;
+				return Constants.ACTIONCANCEL;
 			}
 
 			Microsoft.Office.Interop.Excel.Application excelApp;
 			Workbook workBook = null;
-			Workbook sourceBook;
 			DialogResult dr;
 			
 			excelApp = new Microsoft.Office.Interop.Excel.ApplicationClass();
 			excelApp.Visible = false;
 			
-			sourceBook = excelApp.Workbooks.Add(XlWBATemplate.xlWBATWorksheet);
+			excelApp.Workbooks.Add(XlWBATemplate.xlWBATWorksheet);
 			excelApp.AlertBeforeOverwriting = false;
 
 			try
@@ -130,7 +127,7 @@ namespace VelmeDor
 				SoltazoFileRW.SoltazoWriteToStream(Constants.IdeaListLogFile, "SoltazoXLSIF 128: " + ex.Message, true);
 				dr = SoltazoFileRW.SoltazoMessageBox("IdeaList", "I00130 - CTX : The file " + destinationFile + 
 					" is in use and locked by another application. \r\nPlease close the file and click Retry.", 
-					2);
+					Constants.WARNING_ICON);
 								
 				// A reply other than Retry or Cancel falls through and returns 1 even though
 				// nothing was saved.
@@ -141,11 +138,11 @@ namespace VelmeDor
 				}
 				else if (dr == DialogResult.Cancel) 
 				{
-					return 2;
+					return Constants.ACTIONCANCEL;
 				}
 			}
 	
-			return 1;
+			return Constants.ACTIONSUCCESS;
 		}
 				
 		/// <summary>
@@ -156,14 +153,12 @@ namespace VelmeDor
 		{
 			string fileDirectoryPath = Path.GetDirectoryName(destinationFile);
 			string fileName = Path.GetFileName(sourceFile);
-			string fileSourcePath = Path.GetDirectoryName(sourceFile);
 			string fileSourceTempPath = fileDirectoryPath + @"\Osmtemp" + fileName;
 
 			SoltazoFileRW.SoltazoFileDelete(destinationFile, true);
 
 			Microsoft.Office.Interop.Excel.Application excelApp;
 			Workbook workBook = null;
-			Workbook sourceBook;
 				
 			// The folder is created before the copy, so the copy can land in a new destination
 			// folder.
@@ -181,12 +176,12 @@ namespace VelmeDor
 			}
 			else
 			{
-				return 3;
+				return Constants.FILENOTFOUND;
 			}
 
 			excelApp = new Microsoft.Office.Interop.Excel.ApplicationClass();
 			excelApp.Visible = false;
-			sourceBook = excelApp.Workbooks.Add(XlWBATemplate.xlWBATWorksheet);
+			excelApp.Workbooks.Add(XlWBATemplate.xlWBATWorksheet);
 
 			try
 			{
@@ -201,15 +196,15 @@ namespace VelmeDor
 			}
 			catch (System.Exception ex)
 			{
-				SoltazoFileRW.SoltazoMessageBox("IdeaList", "I0078 - XTT: file " + destinationFile + " is locked", 1);
+				SoltazoFileRW.SoltazoMessageBox("IdeaList", "I0078 - XTT: file " + destinationFile + " is locked", Constants.ERROR_ICON);
 				SoltazoFileRW.SoltazoWriteToStream(Constants.IdeaListLogFile, "SoltazoXLSIF 76: " + ex.Message, true);
 				if (workBook != null) workBook.Close(true, fileSourceTempPath, Type.Missing);
 				excelApp.Quit();
-				return -1;
+				return Constants.ACTIONFAILED;
 			}
 		
 			SoltazoFileRW.SoltazoFileDelete(fileSourceTempPath, false);
-			return 1;
+			return Constants.ACTIONSUCCESS;
 		}
 	}
 
